@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using Interfaces.Applications;
+using Interfaces.Applications.Objects;
+using Utilities;
+using RepositoryController.Objects;
+using DownloadManager;
+using DownloadManager.Objects;
+using System.Data;
+
+
+namespace RepositoryController.Commands
+{
+    /// <summary>
+    /// Command to create a Repository from a list of bundles
+    /// </summary>
+    internal class CreateSUURepository : ICommand
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="outputRepository">This will be set to repository created by the command</param>
+        public CreateSUURepository(List<IBundle> lstBundles, ref IRepository outputRepository, ref Dictionary<IBundle, IBundleValidation> dicValidationReports)
+        {
+            m_OutputRepository = new Repository();
+            outputRepository = m_OutputRepository;
+
+            DataSet emptyData = (DataSet)RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("SUU Repo created on " + System.DateTime.Now.ToLongDateString() + " at " + System.DateTime.Now.ToLongTimeString());
+            if(emptyData != null)
+            {
+                m_OutputRepository.SetData(emptyData);
+            }
+
+            m_lstBundles = lstBundles.ConvertAll<Bundle>(TypeConverter.ArbitraryCast<IBundle, Bundle>());
+
+            m_dicValidationResults = new Dictionary<IBundle, IBundleValidation>();
+            dicValidationReports = m_dicValidationResults;
+
+            Repository tempRepository = new Repository();
+            DataSet reposEmptyData = (DataSet) RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("Temp Repo");
+            if(reposEmptyData != null)
+            {
+                tempRepository.SetData(reposEmptyData);
+            }
+
+            m_dicOSToPlatformToBundleMap = new Dictionary<string, Bundle>();
+        }
+
+        #endregion
+
+        #region ICommand Implementation
+
+        /// <summary>
+        /// Executes a command to export a set of bundles to SUU
+        /// </summary>
+        /// <returns>A status which describes if the command was a success or failure</returns>
+        public IStatus Execute()
+        {
+            
+            List<IBundle> colBundlesAsIBundles = m_lstBundles.ConvertAll<IBundle>(TypeConverter.ArbitraryCast<Bundle, IBundle>());
+            ICommand cmdValidateBundles = new ValidateBundlesAreSuitableForSUUExport(colBundlesAsIBundles, ref m_dicValidationResults);
+
+            //Run Validation Command
+            CommandUtilities.RunCommand(cmdValidateBundles, "", "");
+
+            foreach(IBundleValidation rep in m_dicValidationResults.Values)
+            {
+                if(!rep.BundleIsValid)
+                {
+                    return new CommandStatus(eStatus.Failed, "Some bundles do not have associated platforms");
+                }
+            }
+    
+
+            //For a gven bundle in the collection of bundles to be exported
+            foreach (Bundle bundle in m_lstBundles)
+            {
+                        //for each platform in the bundle
+                        foreach (Platform platform in bundle.Platforms)
+                        {
+                            //Determine if there is already an SUU bundle with matching platform and os
+
+                            string strOSType = bundle.OSType;
+
+                            Bundle currentBundle = GetSUUBundleMatchingCriteria(strOSType, platform);
+
+                            ExportComponentsToBundle(ref currentBundle, bundle.Components);                        
+                   }
+            }
+
+            //Remove the superseded components from the SUU Output Repo
+            foreach (IBundle currentExportedBundle in m_OutputRepository.Bundles)
+            {
+                Bundle currentExportedBundleCast = (Bundle)currentExportedBundle;
+
+                List<IComponent> result = new List<IComponent>(currentExportedBundleCast.Components);
+
+                List<Component> result_castToM_Component = result.ConvertAll<Component>(TypeConverter.ArbitraryCast<IComponent, Component>());
+
+               
+                List<IComponent> supersededComponents = null;
+                BundleValidationUtilities.SelectLatestComponentVersions(result_castToM_Component, ref supersededComponents);
+
+                if (supersededComponents != null)
+                {
+                    foreach (IComponent currentComponent in result)
+                    {
+                        //If not inside the subset, remove it from the bundle
+                        if (!supersededComponents.Contains(currentComponent))
+                        {
+                            currentExportedBundleCast.RemoveComponent(currentComponent);
+                        }
+                    }
+                }
+
+            }
+
+            //Final Clean up the output repo
+            m_OutputRepository.Description = "This is a SUU catalog generated by Torritix Repository Manager.  Editing this repository directly is discouraged. \n If you wish to edit this repository be sure to export its contents using the export SUU option rather than by using the save button to ensure SUU compatibility after your changes have been made." ;
+            return new CommandStatus(eStatus.Success);
+        }
+
+
+        #endregion
+
+        private Bundle GetSUUBundleMatchingCriteria(string strOSType, Platform currentPlatform)
+        {
+            Bundle currentBundle = null;
+            
+            string strQuickMapKey = strOSType + "_" + currentPlatform.ModelName;
+
+            if (!m_dicOSToPlatformToBundleMap.TryGetValue(strQuickMapKey, out currentBundle))
+            {
+                //No Match then we need a new entry to put the data we are creating
+                m_OutputRepository.CreateNewBundle(strOSType, ref currentBundle);
+                currentBundle.Name = "Repository Manager generated SUU Bundle : " + currentPlatform.BrandName + " " + currentPlatform.ModelName + " (" + strOSType + ")";
+                currentBundle.Description = "Repository Manager generated SUU Bundle.  If editing an SUU catalog, please use the SUU export to save your changes to ensure SUU compatibility.";
+                currentBundle.Version = "2.0"; //Always force 2.0 as the bundle version on a SUU export because this is the only version that will be accepted
+
+                currentBundle.AddPlatform(currentPlatform);
+                m_dicOSToPlatformToBundleMap.Add(strQuickMapKey, currentBundle);
+            }
+
+            return currentBundle;
+        }
+
+        private void ExportComponentsToBundle(ref Bundle exportedSUUBundle, ICollection<IComponent> colComponents)
+        {
+            //And every repo
+            foreach (IComponent currentIComponent in colComponents)
+            {
+
+                //Import this components into the output repo, then add to the current bundle
+                Component currentComponent = (Component)currentIComponent;
+                exportedSUUBundle.Repository.ImportComponent(currentComponent);
+
+                currentComponent = exportedSUUBundle.Repository.FindComponentByFilename(currentComponent.FileName);
+                exportedSUUBundle.AddComponent(currentComponent);
+            }
+        }
+
+
+        #region Data
+
+        private List<Bundle> m_lstBundles;
+        private Repository m_OutputRepository;
+
+        private Dictionary<string, Bundle> m_dicOSToPlatformToBundleMap;
+
+        private Dictionary<IBundle, IBundleValidation> m_dicValidationResults;
+
+        private List<IOperatingSystem> m_genericWindowsOSEntries;
+        private List<IOperatingSystem> m_genericLinuxOSEntries;
+        #endregion 
+       
+    }
+}
