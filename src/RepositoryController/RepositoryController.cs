@@ -10,7 +10,7 @@ using System.Net;
 
 namespace RepositoryController
 {
-    class RepositoryController : IController
+    class RepositoryControllerImpl : IController
     {
         private IStatus Execute(ICommand command)
         {

@@ -8,7 +8,7 @@ namespace RepositoryController
         {
             if (s_controller == null)
             {
-                s_controller = new RepositoryController();
+                s_controller = new RepositoryControllerImpl();
             }
             return s_controller;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 
 using RepositoryController.Objects;
-using RepositoryController.Catalog;
 using Interfaces.Applications.Objects;
 using Utilities.PDK;
 

@@ -11,7 +11,7 @@ namespace RepositoryController
     static class CommandUtilities
     {
 
-        public static IStatus RunCommand(ICommand icomCommand, string strNullCommandMessage, string strExecutionErrorMessage)
+        public static IStatus RunCommand(ICommand icomCommand, string strNullCommandMessage = "Command is unavailable", string strExecutionErrorMessage = "")
         {
             IStatus status = new CommandStatus(eStatus.Error, strNullCommandMessage);
             try

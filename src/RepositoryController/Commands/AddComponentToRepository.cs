@@ -2,7 +2,6 @@ using Interfaces.Applications;
 using Interfaces.Applications.Objects;
 using RepositoryController.Objects;
 using DownloadManager;
-using DownloadManager.Objects;
 using Utilities;
 
 namespace RepositoryController.Commands

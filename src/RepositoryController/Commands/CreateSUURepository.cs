@@ -5,7 +5,6 @@ using Interfaces.Applications.Objects;
 using Utilities;
 using RepositoryController.Objects;
 using DownloadManager;
-using DownloadManager.Objects;
 using System.Data;
 
 

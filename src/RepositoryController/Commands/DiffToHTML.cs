@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Interfaces.Applications;
 using Interfaces.Applications.Objects;
 using RepositoryController.Objects;
-using DownloadManager.Objects;
 using System.IO;
 using System.Web.UI;
 using Utilities;

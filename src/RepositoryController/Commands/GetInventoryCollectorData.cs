@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Utilities;
 using RepositoryController.Objects;
 using DownloadManager;
-using DownloadManager.Objects;
 using Interfaces.Applications;
 using Interfaces.Applications.Objects;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using RepositoryController.Exceptions;
 using RepositoryController.Objects;
 using System.IO;
 using System.Xml.Schema;

@@ -1,0 +1,9 @@
+namespace DownloadManager
+{
+    /// <summary>
+    /// The security manager handed to a downloader.
+    /// </summary>
+    public interface ISecurity
+    {
+    }
+}
