@@ -409,7 +409,7 @@ namespace RepositoryController.Commands
 
 		public void DownloadFiles()
 		{
-			
+			lock (this)
 			foreach (KeyValuePair<IFileAsset, string> pair in m_hashListOfFiles)
 			{
 				Token token = null;
