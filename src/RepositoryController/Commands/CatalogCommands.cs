@@ -64,7 +64,7 @@ namespace RepositoryController.Commands
             }
 
 			// Remove all older version from the target bundle (but not the repository)
-            RemoveAllOldVersions(m_bundle, m_report);
+            BundleValidationUtilities.RemoveAllOldVersions(m_bundle, m_report);
 
 			// Update repository data set with the bundle changes (but not the actual file)
             repository.SetData(repository.GetDataSetCopy());
