@@ -65,6 +65,7 @@ namespace RepositoryController.Commands
                         }
                         break;
                     case eSearchCriteria.Device:
+                    case eSearchCriteria.DeviceID:
                         {
                             // lesser priority
                             var updtdBun = SearchDevices( currCriteria.Value, lstBuns );
@@ -94,6 +95,7 @@ namespace RepositoryController.Commands
                         }
                         break;
                     case eSearchCriteria.ProjectType:
+                    case eSearchCriteria.ComponentType:
                         {
                             List<string> ignoreCols = GenerateFileTableIgnoreList( "ProjectTypeDescription" );
 
