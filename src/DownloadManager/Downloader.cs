@@ -164,10 +164,6 @@ namespace DownloadManager
         private static void CopyFromWeb(Uri uri, string strDestinationPath)
         {
             WebRequest request = WebRequest.Create(uri);
-            if (request is FtpWebRequest)
-            {
-                request.Method = WebRequestMethods.Ftp.DownloadFile;
-            }
             if (Proxy.WebProxy != null)
             {
                 request.Proxy = Proxy.WebProxy;

@@ -59,9 +59,10 @@ namespace DriverInstallPack
             {
                 foreach (string strSubfolder in m_strArrOSSubfolders)
                 {
-                    if (Directory.Exists(Path.Combine(m_strPackageFolder, strSubfolder)))
+                    string strOSFolder = Path.Combine(m_strPackageFolder, strSubfolder);
+                    if (Directory.Exists(strOSFolder))
                     {
-                        strSource = Path.Combine(m_strPackageFolder, strSubfolder);
+                        strSource = strOSFolder;
                         break;
                     }
                 }
