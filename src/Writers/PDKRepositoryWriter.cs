@@ -65,9 +65,8 @@ namespace Writers
                 string strBundleID = drBundle["BundleID"].ToString();
                 DataSet dsBundle = m_dsData.Clone();
                 dsBundle.Tables[PDKTableRelations.BundlesTableName].ImportRow(drBundle);
-                CopyRows(dsBundle, PDKTableRelations.BundleContentsTableName, "BundleID", strBundleID);
-                CopyRows(dsBundle, PDKTableRelations.ReleaseOSesTableName, "ReleaseID", strBundleID);
-                CopyRows(dsBundle, PDKTableRelations.ReleaseSystemTableName, "ReleaseID", strBundleID);
+                PDKTableRelations.CopyRows(m_dsData, dsBundle, new string[] { PDKTableRelations.BundleContentsTableName }, "BundleID", strBundleID);
+                PDKTableRelations.CopyRows(m_dsData, dsBundle, new string[] { PDKTableRelations.ReleaseOSesTableName, PDKTableRelations.ReleaseSystemTableName }, "ReleaseID", strBundleID);
 
                 string strBundleFile = Path.Combine(strFolder, drBundle["path"].ToString());
                 FileIOOperations.ConstructNestedFoldersIfNeeded(Path.GetDirectoryName(strBundleFile));
@@ -128,17 +127,6 @@ namespace Writers
                 strBaseLocation = Path.GetDirectoryName(strCatalogURI);
             }
             return strBaseLocation;
-        }
-
-        private void CopyRows(DataSet dsTarget, string strTableName, string strColumnName, string strValue)
-        {
-            foreach (DataRow drRow in m_dsData.Tables[strTableName].Rows)
-            {
-                if (drRow[strColumnName].ToString() == strValue)
-                {
-                    dsTarget.Tables[strTableName].ImportRow(drRow);
-                }
-            }
         }
     }
 }

@@ -248,7 +248,10 @@ namespace Utilities.PDK
             return dsCopy;
         }
 
-        private static void CopyRows(DataSet dsSource, DataSet dsTarget, string[] strArrTableNames, string strColumn, string strValue)
+        /// <summary>
+        /// Copies the rows of the named tables whose column holds the value into the target's tables of the same names.
+        /// </summary>
+        public static void CopyRows(DataSet dsSource, DataSet dsTarget, string[] strArrTableNames, string strColumn, string strValue)
         {
             foreach (string strTableName in strArrTableNames)
             {
