@@ -53,6 +53,7 @@ namespace Writers
             {
                 drFileInfo["baseLocation"] = Path.GetDirectoryName(Path.GetFullPath(strDupPath));
                 drFileInfo["MD5Hash"] = strMD5Hash;
+                drFileInfo["SubFileLibDir"] = "";
             }
             if (dtFileInfo.Rows.Count == 1)
             {
