@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using Interfaces.Applications.Objects;
@@ -32,6 +33,27 @@ namespace RepositoryController.Tests
             Assert.Contains(@"cd /D ""%~dp0Windows Server 2008 R2(64 bit)\NIC_DRV_WIN_1.9.2""", arrBatchFile);
             Assert.Equal("pause", arrBatchFile.Last());
             Assert.Equal(new[] { strBundleFolder }, Directory.GetDirectories(strOutput));
+        }
+
+        [Fact]
+        public void ExportDrivers_TakesAWindowsXPDriverFromItsWindows2000Folder()
+        {
+            string strFolder = TestData.CopyOfData();
+            string strCatalog = Path.Combine(strFolder, "catalog.xml");
+            File.WriteAllText(strCatalog, File.ReadAllText(strCatalog).Replace("<ReleaseOSLanguages>",
+                "<ReleaseOSes><ReleaseID>R100</ReleaseID><OSCode>WXP</OSCode><OSVendor>Microsoft</OSVendor><OSDescription>Windows XP</OSDescription><MajorVersion>5</MajorVersion><MinorVersion>1</MinorVersion><OSArch>x86</OSArch></ReleaseOSes><ReleaseOSLanguages>"));
+            using (ZipArchive archive = ZipFile.Open(Path.Combine(strFolder, "drivers", "NIC_DRV_WIN_1.9.2.exe"), ZipArchiveMode.Update))
+            using (StreamWriter writer = new StreamWriter(archive.CreateEntry("win200032/netxp.inf").Open()))
+            {
+                writer.Write("[Version]");
+            }
+            string strOutput = TestData.NewFolder();
+            List<IComponent> lstResults = null;
+            List<IBundle> lstBundles = new List<IBundle> { TestData.Bundle(TestData.Load(strCatalog), "B-WIN-1") };
+            Assert.Equal(eStatus.Success, TestData.Controller.ExportDrivers(strOutput, lstBundles, ref lstResults).Status);
+
+            string strDrivers = Path.Combine(strOutput, "PowerNode R710 Windows", "Windows Server 2000(32 bit)", "NIC_DRV_WIN_1.9.2");
+            Assert.Equal(new[] { "netxp.inf" }, Directory.GetFileSystemEntries(strDrivers).Select(Path.GetFileName));
         }
 
         [Fact]

@@ -45,14 +45,17 @@ namespace RepositoryController.Commands
             // ------------------------------------------------
 
             string szOS = "x86_5.0";
+            string[] szOSSourceFolder = new[] {"win200032"};
+            s_dicOSSourceListingForExtractHack.Add(szOS, szOSSourceFolder);
             s_dicOSDestinationListingForExtractHack.Add(szOS, "Windows Server 2000(32 bit)");
 
             // Windows XP shares the Windows 2000 destination since the drivers themselves are the same for both
             szOS = "x86_5.1";
+            s_dicOSSourceListingForExtractHack.Add(szOS, szOSSourceFolder);
             s_dicOSDestinationListingForExtractHack.Add(szOS, "Windows Server 2000(32 bit)");
 
             szOS = "x86_5.2";
-            string[] szOSSourceFolder = new[] {"win200332"};
+            szOSSourceFolder = new[] {"win200332"};
             s_dicOSSourceListingForExtractHack.Add(szOS, szOSSourceFolder);
             s_dicOSDestinationListingForExtractHack.Add(szOS, "Windows Server 2003(32 bit)");
 
