@@ -108,6 +108,7 @@ namespace RepositoryController.Tests
             TestData.Controller.CreateEmptyRepository(ref target, "Target");
             Assert.Equal(eStatus.Success, TestData.Controller.AddComponentsToRepository(new List<IComponent> { TestData.Component(m_repository, "VIDEO_DRV_WIN_2.0.exe") }, target).Status);
             Assert.Equal("D620 Desktop", Assert.Single(TestData.Component(target, "VIDEO_DRV_WIN_2.0.exe").Platforms).ModelName);
+            Assert.Equal(eStatus.Failed, TestData.Controller.AddComponentsToRepository(new List<IComponent> { TestData.Component(m_repository, "VIDEO_DRV_WIN_2.0.exe") }, target).Status);
             Assert.Equal(eStatus.Success, TestData.Controller.AddBundlesToRepository(new List<IBundle> { TestData.Bundle(m_repository, "B-WIN-1") }, target).Status);
 
             IBundle copied = TestData.Bundle(target, "B-WIN-1");

@@ -36,10 +36,10 @@ namespace RepositoryController.Commands
         {
             IStatus status = new CommandStatus(eStatus.Failed, "Problem importing component");
 
-            ImportComponent(m_component);
-
-
-            status = new CommandStatus(eStatus.Success);
+            if (ImportComponent(m_component))
+            {
+                status = new CommandStatus(eStatus.Success);
+            }
 
 
             return status;
