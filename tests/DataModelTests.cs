@@ -67,5 +67,19 @@ namespace RepositoryController.Tests
                 Assert.Equal(new[] { "NIC_DRV_WIN_1.10.0.exe", "NIC_FW_WIN_3.0.1.exe" }, TestData.FileNames(TestData.Bundle(result, "B-WIN-2").Components));
             }
         }
+
+        [Fact]
+        public void EqualDevicesPlatformsAndOSes_AreOneInAHashSet()
+        {
+            string strCatalog = Path.Combine(TestData.NewFolder(), "catalog.xml");
+            File.WriteAllText(strCatalog, File.ReadAllText(TestData.CatalogPath).Replace("Gigabit Ethernet Adapter", "Gigabit Adapter")
+                .Replace("<ModelName>R710</ModelName>", "<ModelName>R710 Rack</ModelName>").Replace("<OSDescription>Windows Server 2008 R2", "<OSDescription>Windows 2008 R2"));
+            IRepository repository = TestData.Load();
+            IRepository renamed = TestData.Load(strCatalog);
+
+            Assert.Single(new HashSet<IDevice>(repository.Devices.Concat(renamed.Devices).Where(device => device.ID == "DEV1")));
+            Assert.Single(new HashSet<IPlatform>(repository.Platforms.Concat(renamed.Platforms).Where(platform => platform.BiosID == "0x0100")));
+            Assert.Single(new HashSet<IOperatingSystem>(repository.OperatingSystems.Concat(renamed.OperatingSystems).Where(os => os.OSCode == "W2K8R2")));
+        }
     }
 }

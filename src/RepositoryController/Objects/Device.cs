@@ -89,7 +89,7 @@ namespace RepositoryController.Objects
 
         public override int GetHashCode()
         {
-            string strHashKey = PDKVersioningUtilities.MakeHashKey(GetDataRow(), new string[] { "releaseID" });
+            string strHashKey = GetDataRow()["DeviceGenID"].ToString();
             return strHashKey.GetHashCode();
         }
         #region IDevice Members

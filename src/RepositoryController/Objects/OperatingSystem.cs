@@ -96,7 +96,7 @@ namespace RepositoryController.Objects
 
         public override int GetHashCode()
         {
-            string strHashKey = PDKVersioningUtilities.MakeHashKey(GetDataRow(), new string[] { "releaseID" });
+            string strHashKey = GetDataRow()["OSCode"] + "|" + GetDataRow()["OSVendor"];
             return strHashKey.GetHashCode();
         }
         #region IOperatingSystem Members
