@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace RepositoryController.Tests
 {
@@ -37,6 +38,11 @@ namespace RepositoryController.Tests
         /// </summary>
         public int RequestCount { get; private set; }
 
+        /// <summary>
+        /// Set while the server answers; a request that comes while it is reset waits until it is set.
+        /// </summary>
+        public ManualResetEvent Answering { get; } = new ManualResetEvent(true);
+
         private void OnRequest(IAsyncResult result)
         {
             HttpListenerContext context;
@@ -51,6 +57,7 @@ namespace RepositoryController.Tests
             }
 
             RequestCount++;
+            Answering.WaitOne();
             string strFile = Path.Combine(m_strRoot, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/')));
             if (File.Exists(strFile))
             {

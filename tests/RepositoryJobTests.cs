@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
+using System.Threading;
 using Interfaces.Applications.Objects;
 using Xunit;
 
@@ -226,6 +227,28 @@ namespace RepositoryController.Tests
             Assert.Equal(eStatus.Success, TestData.Controller.SaveComponentsToDisc(strOutput, lstComponents, ref downloadManager).Status);
             TestData.WaitFor(downloadManager);
             Assert.Equal(TestData.FileNames(lstComponents), Directory.GetFiles(strOutput).Select(Path.GetFileName).OrderBy(strName => strName));
+        }
+
+        [Fact]
+        public void SaveComponentsToDisc_CancelledDuringATransfer_LeavesNoFile()
+        {
+            string strFolder = TestData.CopyOfData();
+            using (LoopbackHttpServer server = new LoopbackHttpServer(strFolder))
+            {
+                IRepository repository = null;
+                TestData.Controller.LoadRemoteRepository(PublishOverHttp(server, strFolder), ref repository);
+                string strOutput = TestData.NewFolder();
+                IDownloadManager downloadManager = null;
+                int iRequests = server.RequestCount;
+                server.Answering.Reset();
+                Assert.Equal(eStatus.Success, TestData.Controller.SaveComponentsToDisc(strOutput, new List<IComponent> { TestData.Component(repository, "NIC_DRV_WIN_1.9.2.exe") }, ref downloadManager).Status);
+                Assert.True(SpinWait.SpinUntil(() => server.RequestCount > iRequests, 30000));
+
+                downloadManager.CancelDownload();
+                server.Answering.Set();
+                Thread.Sleep(1000);
+                Assert.Empty(Directory.GetFiles(strOutput));
+            }
         }
 
         [Fact]

@@ -60,7 +60,8 @@ namespace DownloadManager
 
             ThreadPool.QueueUserWorkItem(delegate
             {
-                if (IsPending(token))
+                bool bTransferred = IsPending(token);
+                if (bTransferred)
                 {
                     Transfer(strSourceUri, token);
                 }
@@ -68,6 +69,11 @@ namespace DownloadManager
                 lock (m_lstPendingTokens)
                 {
                     bCompleted = m_lstPendingTokens.Remove(token);
+                }
+                if (bTransferred && !bCompleted && File.Exists(token.DestinationPath))
+                {
+                    // cancelled while it ran: the file it wrote is no download
+                    File.Delete(token.DestinationPath);
                 }
                 if (bCompleted && FileDownloadCompleted != null)
                 {
@@ -78,7 +84,7 @@ namespace DownloadManager
         }
 
         /// <summary>
-        /// Aborts the pending downloads.
+        /// Aborts the pending downloads; a transfer that is running deletes its file when it ends.
         /// </summary>
         public void Cancel()
         {
