@@ -61,7 +61,7 @@ namespace RepositoryController.Commands
             finally
             {
                 if (writer != null)
-                    ((IDisposable)writer).Dispose();
+                    writer.Dispose();
             }
         }
         public IStatus PrintDevices(HtmlTextWriter writer, IRepository repository)
@@ -364,14 +364,12 @@ namespace RepositoryController.Commands
         private void DocumentHeader(HtmlTextWriter writer)
         {
             writer.RenderBeginTag(HtmlTextWriterTag.Title);
-            string strVal1 = " Torritix Repository Systems and supported Devices Report";
-            writer.Write(strVal1);
+            writer.Write(" Torritix Repository Systems and supported Devices Report");
             writer.RenderEndTag();
 
             writer.AddStyleAttribute(HtmlTextWriterStyle.Color, "blue");
             writer.RenderBeginTag("label");
-            string strVal2 = m_strHeaderText;
-            writer.Write(strVal2);
+            writer.Write(m_strHeaderText);
             writer.RenderBeginTag(HtmlTextWriterTag.Br);
             writer.RenderEndTag();
             writer.RenderEndTag();

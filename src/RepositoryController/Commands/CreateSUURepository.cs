@@ -26,7 +26,7 @@ namespace RepositoryController.Commands
             m_OutputRepository = new Repository();
             outputRepository = m_OutputRepository;
 
-            DataSet emptyData = (DataSet)RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("SUU Repo created on " + System.DateTime.Now.ToLongDateString() + " at " + System.DateTime.Now.ToLongTimeString());
+            DataSet emptyData = RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("SUU Repo created on " + System.DateTime.Now.ToLongDateString() + " at " + System.DateTime.Now.ToLongTimeString());
             if(emptyData != null)
             {
                 m_OutputRepository.SetData(emptyData);
@@ -38,7 +38,7 @@ namespace RepositoryController.Commands
             dicValidationReports = m_dicValidationResults;
 
             Repository tempRepository = new Repository();
-            DataSet reposEmptyData = (DataSet) RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("Temp Repo");
+            DataSet reposEmptyData = RepositoryControllerUtilities.CreateNewEmptyRepositoryDataSet("Temp Repo");
             if(reposEmptyData != null)
             {
                 tempRepository.SetData(reposEmptyData);

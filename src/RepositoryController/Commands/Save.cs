@@ -88,8 +88,7 @@ namespace RepositoryController.Commands
 
 			foreach (IInventoryComponent component in m_repository.InventoryCollectorEntries)
 			{
-				var temp = (RepositoryController.Objects.Repository.InventoryComponent)component;
-				string path = temp.Path;
+				string path = component.Path;
 				path = path.Replace("/", "\\");
 
 				string strCatURI = PDKUtilities.GetCatalogURI(m_dsData);
@@ -99,7 +98,7 @@ namespace RepositoryController.Commands
 				path = strCatalogDirectory + "\\" + path;
 				if (!IsPathInsideDirectory(path, strCatalogDirectory))
 				{
-					return new CommandStatus(eStatus.Error, "Invalid file location: " + temp.Path);
+					return new CommandStatus(eStatus.Error, "Invalid file location: " + component.Path);
 				}
 				ListOfSourceToFidenUri.Add((IFileAsset)component, path);
 			}

@@ -62,8 +62,6 @@ namespace RepositoryController.Commands
             }
 
             stopWatch.Stop();
-            long milliseconds = stopWatch.ElapsedMilliseconds;
-            milliseconds = 0;
 
             stopWatch.Reset();
             stopWatch.Start();
@@ -84,8 +82,6 @@ namespace RepositoryController.Commands
                 }
 
                 stopWatch.Stop();
-                long elapsed2 = stopWatch.ElapsedMilliseconds;
-                elapsed2 = 0;
                 stopWatch.Reset();
 
                 return new CommandStatus( eStatus.Success );

@@ -350,10 +350,10 @@ namespace RepositoryController.Objects
                 DataRow bundleRow = bundleToRemove.GetDataRow();
                 string strKey = BuildDictionaryKeyFromPrimaryKeys(BundleImpl.PrimaryKeys, bundleRow);
                 BundleImpl repoBundle = null;
-                if (!string.IsNullOrEmpty(strKey) && m_dicBundles.TryGetValue(strKey, out repoBundle) && (Bundle)repoBundle == bundleToRemove)
+                if (!string.IsNullOrEmpty(strKey) && m_dicBundles.TryGetValue(strKey, out repoBundle) && repoBundle == bundleToRemove)
                 {
                     m_dicBundles.Remove(strKey);
-                    ((BundleImpl)bundleToRemove).Repository = null;
+                    bundleToRemove.Repository = null;
                     DataSet dsCurrent = GetData();
 
                     foreach (Component component in bundleToRemove.Components)
@@ -364,7 +364,7 @@ namespace RepositoryController.Objects
                     {
                         DataTable dtBundle = dsCurrent.Tables[PDKTableRelations.BundlesTableName];
                         dtBundle.Rows.Remove(bundleRow);
-                        ((BundleImpl)bundleToRemove).SetDataRow(null);
+                        bundleToRemove.SetDataRow(null);
                     }
                 }
 
@@ -682,7 +682,7 @@ namespace RepositoryController.Objects
 
         private void AssociateComponentWithBundle(ref BundleImpl bundleParam)
         {
-            if ((Bundle)bundleParam == null)
+            if (bundleParam == null)
             {
                 throw new ArgumentNullException("bundleParam");
             }
@@ -743,7 +743,7 @@ namespace RepositoryController.Objects
 
         private void AssociateOperatingSystemWithBundle(ref BundleImpl repoBundle)
         {
-            if ((Bundle)repoBundle != null)
+            if (repoBundle != null)
             {
                 DataRow drBundle = repoBundle.GetDataRow();
                 DataSet dsData = drBundle.Table.DataSet;
