@@ -26,10 +26,10 @@ namespace RepositoryController
                 result.ValidationResults.Add(eValidationState.Unsupported, lstInvalidType);
             }
 
-            List<IComponent> lstMatchingPlatforms = CheckPlatforms(lstComponents, bundle);
-            if (lstMatchingPlatforms.Count > 0)
+            List<IComponent> lstInvalidPlatforms = CheckPlatforms(lstComponents, bundle);
+            if (lstInvalidPlatforms.Count > 0)
             {
-                result.ValidationResults.Add(eValidationState.UnMatchedSystems, lstMatchingPlatforms);
+                result.ValidationResults.Add(eValidationState.UnMatchedSystems, lstInvalidPlatforms);
             }
 
             List<IComponent> lstInvalidOSes = CheckOSes(lstComponents, bundle);
@@ -284,15 +284,15 @@ namespace RepositoryController
                 //Select latest version of each bundle and put it into our list
                 foreach (KeyValuePair<string, List<DataRow>> de in dicVersions)
                 {
-                    List<DataRow> lstDataRowsForComponent = de.Value;
+                    List<DataRow> lstDataRowsForBundle = de.Value;
                     if (lstDataRows != null &&
-                       lstDataRowsForComponent.Count > 0)
+                       lstDataRowsForBundle.Count > 0)
                     {
-                        IBundle latestComponent = dicBundles[
-                          lstDataRowsForComponent[0]];
-                        if (!lstBundleResults.Contains(latestComponent))
+                        IBundle latestBundle = dicBundles[
+                          lstDataRowsForBundle[0]];
+                        if (!lstBundleResults.Contains(latestBundle))
                         {
-                            lstBundleResults.Add(latestComponent);
+                            lstBundleResults.Add(latestBundle);
                         }
                     }
                 }

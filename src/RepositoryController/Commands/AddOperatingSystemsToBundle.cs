@@ -21,7 +21,7 @@ namespace RepositoryController.Commands
         public AddOperatingSystemsToBundle(IBundle bundleToModify, List<IOperatingSystem> lstOperatingSystemsToAdd)
         {
             m_bundle = (Bundle)bundleToModify;
-            m_lstOperatingSystemsToRemove = new List<IOperatingSystem>(lstOperatingSystemsToAdd);
+            m_lstOperatingSystemsToAdd = new List<IOperatingSystem>(lstOperatingSystemsToAdd);
         }
 
         #endregion
@@ -34,7 +34,7 @@ namespace RepositoryController.Commands
         /// <returns>Command status reporting the result of the operation</returns>
         public IStatus Execute()
         {
-            m_bundle.AddOperatingSystems(m_lstOperatingSystemsToRemove);
+            m_bundle.AddOperatingSystems(m_lstOperatingSystemsToAdd);
             return new CommandStatus(eStatus.Success);
         }
 
@@ -43,7 +43,7 @@ namespace RepositoryController.Commands
         #region Data
 
         private Bundle m_bundle;                    // reference to the bundle to be modified
-        private List<IOperatingSystem> m_lstOperatingSystemsToRemove;   //List of operating systems to add once the command is run
+        private List<IOperatingSystem> m_lstOperatingSystemsToAdd;   //List of operating systems to add once the command is run
 
         #endregion
     }

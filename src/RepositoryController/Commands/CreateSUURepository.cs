@@ -96,18 +96,18 @@ namespace RepositoryController.Commands
 
                 List<IComponent> result = new List<IComponent>(currentExportedBundleCast.Components);
 
-                List<Component> result_castToM_Component = result.ConvertAll<Component>(TypeConverter.ArbitraryCast<IComponent, Component>());
+                List<Component> resultAsComponents = result.ConvertAll<Component>(TypeConverter.ArbitraryCast<IComponent, Component>());
 
                
-                List<IComponent> supersededComponents = null;
-                BundleValidationUtilities.SelectLatestComponentVersions(result_castToM_Component, ref supersededComponents);
+                List<IComponent> latestComponents = null;
+                BundleValidationUtilities.SelectLatestComponentVersions(resultAsComponents, ref latestComponents);
 
-                if (supersededComponents != null)
+                if (latestComponents != null)
                 {
                     foreach (IComponent currentComponent in result)
                     {
                         //If not inside the subset, remove it from the bundle
-                        if (!supersededComponents.Contains(currentComponent))
+                        if (!latestComponents.Contains(currentComponent))
                         {
                             currentExportedBundleCast.RemoveComponent(currentComponent);
                         }

@@ -70,8 +70,8 @@ namespace RepositoryController.Commands
             }
 
             //Now write it out to the file specified
-            DirectoryInfo outFilePathAsNotInfo = new DirectoryInfo(strOutFilePath);
-            string nestedFoldersString = outFilePathAsNotInfo.Parent.FullName;
+            DirectoryInfo outFilePathAsDirInfo = new DirectoryInfo(strOutFilePath);
+            string nestedFoldersString = outFilePathAsDirInfo.Parent.FullName;
 
             Utilities.FileIOOperations.ConstructNestedFoldersIfNeeded(nestedFoldersString);
 

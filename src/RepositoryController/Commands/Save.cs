@@ -71,7 +71,7 @@ namespace RepositoryController.Commands
 
 			string strCatalogRootDirectory = new FileInfo(PDKUtilities.GetCatalogURI(m_dsData)).Directory.FullName;
 
-			Dictionary<IFileAsset, string> ListOfSourceToFidenUri = new Dictionary<IFileAsset, string>();
+			Dictionary<IFileAsset, string> dicSourceToDestinationUri = new Dictionary<IFileAsset, string>();
 			foreach (var row in downloadList.Keys)
 			{
 				string FileName = row["FileName"].ToString();
@@ -83,7 +83,7 @@ namespace RepositoryController.Commands
 
 				IComponent component = lookupTable[FileName];
 
-				ListOfSourceToFidenUri.Add((IFileAsset)component, downloadList[row]);
+				dicSourceToDestinationUri.Add((IFileAsset)component, downloadList[row]);
 			}
 
 			foreach (IInventoryComponent component in m_repository.InventoryCollectorEntries)
@@ -100,11 +100,11 @@ namespace RepositoryController.Commands
 				{
 					return new CommandStatus(eStatus.Error, "Invalid file location: " + component.Path);
 				}
-				ListOfSourceToFidenUri.Add((IFileAsset)component, path);
+				dicSourceToDestinationUri.Add((IFileAsset)component, path);
 			}
 
 
-            if (ListOfSourceToFidenUri.Count == 0)
+            if (dicSourceToDestinationUri.Count == 0)
             {
 				// Write Catalog
                 writer.WriteCatalogXml(PDKUtilities.GetCatalogURI(m_dsData));
@@ -116,8 +116,8 @@ namespace RepositoryController.Commands
             }
 			else
 			{
-				SetTotalDownloads(ListOfSourceToFidenUri.Count);
-				SetListOfDownloadFiles(ListOfSourceToFidenUri);
+				SetTotalDownloads(dicSourceToDestinationUri.Count);
+				SetListOfDownloadFiles(dicSourceToDestinationUri);
 				DownloadFiles();
 				return new CommandStatus(eStatus.OK);
 			}

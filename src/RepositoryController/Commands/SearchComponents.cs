@@ -40,7 +40,7 @@ namespace RepositoryController.Commands
         /// <returns></returns>
         public IStatus Execute()
         {
-            List<IComponent> lstBuns = new List<IComponent>( m_lstComponents );
+            List<IComponent> lstFoundComponents = new List<IComponent>( m_lstComponents );
 
             // first check the simple things - Search FileInfo Table for items
             foreach ( KeyValuePair<eSearchCriteria, string> currCriteria in m_search.Criteria )
@@ -49,40 +49,40 @@ namespace RepositoryController.Commands
                 {
                     case eSearchCriteria.Basic:
                         {
-                            lstBuns = SearchFileRows( currCriteria.Value, lstBuns );
+                            lstFoundComponents = SearchFileRows( currCriteria.Value, lstFoundComponents );
                         }
                         break;
                     case eSearchCriteria.OS:
                         {
                             // high priority
-                            lstBuns = SearchOses( currCriteria.Value, lstBuns );
+                            lstFoundComponents = SearchOses( currCriteria.Value, lstFoundComponents );
                         }
                         break;
                     case eSearchCriteria.System:
                         {
                             // priority
-                             lstBuns = SearchSystems( currCriteria.Value, lstBuns );
+                             lstFoundComponents = SearchSystems( currCriteria.Value, lstFoundComponents );
                         }
                         break;
                     case eSearchCriteria.Device:
                     case eSearchCriteria.DeviceID:
                         {
                             // lesser priority
-                            var updtdBun = SearchDevices( currCriteria.Value, lstBuns );
+                            var lstDeviceResults = SearchDevices( currCriteria.Value, lstFoundComponents );
 
                             // create an ignore list for the file info table search
                             List<string> lstIgnore = GenerateFileTableIgnoreList( "CategoryName", "SubCode", "LibraryName" );
 
                             // search the FileInfo table - take out the stuff that is not seachable in the FileInfo table
-                            var fileResults = SearchFileRows( currCriteria.Value, lstBuns, lstIgnore );
+                            var fileResults = SearchFileRows( currCriteria.Value, lstFoundComponents, lstIgnore );
 
                             // add the file table results to the device results
-                            lstBuns = updtdBun;
+                            lstFoundComponents = lstDeviceResults;
                             foreach ( var result in fileResults )
                             {
-                                if ( !lstBuns.Contains( result ) )
+                                if ( !lstFoundComponents.Contains( result ) )
                                 {
-                                    lstBuns.Add( result );
+                                    lstFoundComponents.Add( result );
                                 }
                             }
                         }
@@ -91,7 +91,7 @@ namespace RepositoryController.Commands
                         {
                             // ignore the vendor version in file search, since that might interfear with the Device === > Vendor Version search
                             List<string> ignoreCols = GenerateFileTableIgnoreList( "VendorVersion" );
-                            lstBuns = SearchFileRows( currCriteria.Value, lstBuns, ignoreCols );
+                            lstFoundComponents = SearchFileRows( currCriteria.Value, lstFoundComponents, ignoreCols );
                         }
                         break;
                     case eSearchCriteria.ProjectType:
@@ -99,30 +99,30 @@ namespace RepositoryController.Commands
                         {
                             List<string> ignoreCols = GenerateFileTableIgnoreList( "ProjectTypeDescription" );
 
-                            lstBuns = SearchFileRows( currCriteria.Value, lstBuns, ignoreCols );
+                            lstFoundComponents = SearchFileRows( currCriteria.Value, lstFoundComponents, ignoreCols );
                         }
                         break;
                     case eSearchCriteria.UrgencyDescription:
                         {
                             List<string> ignoreCols = GenerateFileTableIgnoreList( "UrgencyDescription" );
 
-                            lstBuns = SearchFileRows( currCriteria.Value, lstBuns, ignoreCols );
+                            lstFoundComponents = SearchFileRows( currCriteria.Value, lstFoundComponents, ignoreCols );
                         }
                         break;
                     case eSearchCriteria.ComponentLOB:
                         {
-                            lstBuns = SearchLineOfBusiness( currCriteria.Value, lstBuns );
+                            lstFoundComponents = SearchLineOfBusiness( currCriteria.Value, lstFoundComponents );
                         }
                         break;
                     default:
                         if ( currCriteria.Value.Length > 0 )
-                            lstBuns = new List<IComponent>();
+                            lstFoundComponents = new List<IComponent>();
                         break;
                 }
 
             }// for each search criter
 
-            m_lstResults.AddRange( lstBuns );
+            m_lstResults.AddRange( lstFoundComponents );
 
             return new CommandStatus( eStatus.Success );
         }// EOM
@@ -140,11 +140,11 @@ namespace RepositoryController.Commands
             }
 
             // remove the stuff we wish to ignore
-            foreach ( string remne in strLstParams )
+            foreach ( string strColumnName in strLstParams )
             {
-                if ( lstReturn.Contains( remne ) )
+                if ( lstReturn.Contains( strColumnName ) )
                 {
-                    lstReturn.Remove( remne );
+                    lstReturn.Remove( strColumnName );
                 }
             }
 

@@ -46,13 +46,13 @@ namespace RepositoryController.Commands
 
         protected override bool ComponentShouldBeProcessed(IComponent component)
         {
-            bool bHasPciIDs = false;
+            bool bShouldBeProcessed = false;
             string strFileTypeCode = (((Component)component).GetDataRow())["FileTypeCode"].ToString();
             if (strFileTypeCode.Equals(PDKComponents.EnterpriseLinux))
             {
-                bHasPciIDs = true;
+                bShouldBeProcessed = true;
             }
-            return bHasPciIDs;
+            return bShouldBeProcessed;
         }
 
         protected override string GetScriptFileName()

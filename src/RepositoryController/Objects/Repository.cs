@@ -133,11 +133,11 @@ namespace RepositoryController.Objects
                 if (componentRow != null && !m_dicComponents.ContainsKey(strKey))
                 {
                     
-                    DataSet dsComppJustBeingImp = componentRow.Table.DataSet;
-                    PDKTableRelations.RemoveAllPrimaryKeys(ref dsComppJustBeingImp);
+                    DataSet dsComponentBeingImp = componentRow.Table.DataSet;
+                    PDKTableRelations.RemoveAllPrimaryKeys(ref dsComponentBeingImp);
 
-                    string strCurrentCatalogID = componentToImport.FileName;
-                    DataSet dsNewDataSetContent = PDKTableRelations.GenerateDeepComponentCopy(strCurrentCatalogID, dsComppJustBeingImp);
+                    string strFileName = componentToImport.FileName;
+                    DataSet dsNewDataSetContent = PDKTableRelations.GenerateDeepComponentCopy(strFileName, dsComponentBeingImp);
                     
                     DataSet dsExistingData = GetData();
                     PDKTableRelations.RemoveAllPrimaryKeys(ref dsExistingData);
@@ -147,7 +147,7 @@ namespace RepositoryController.Objects
                     SetData(dsDataMerged);
 
                     // Add default primary keys back to dataset
-                    PDKTableRelations.AddDefaultPrimaryKeysToDataSet(ref dsComppJustBeingImp);
+                    PDKTableRelations.AddDefaultPrimaryKeysToDataSet(ref dsComponentBeingImp);
                     PDKTableRelations.AddDefaultPrimaryKeysToDataSet(ref dsExistingData);
 
                     success = true;
@@ -889,9 +889,9 @@ namespace RepositoryController.Objects
                 DataTable dtMember = dataSetCopy.Tables[strTableName];
                 if (dtMember != null)
                 {
-                    foreach (DataRow drBundle in dtMember.Rows)
+                    foreach (DataRow drMember in dtMember.Rows)
                     {
-                        string strKey = BuildDictionaryKeyFromPrimaryKeys(strArrPrimaryKeys, drBundle);
+                        string strKey = BuildDictionaryKeyFromPrimaryKeys(strArrPrimaryKeys, drMember);
 
                         T currentEntry;
                         if (!memberCollection.TryGetValue(strKey, out currentEntry))
@@ -900,7 +900,7 @@ namespace RepositoryController.Objects
                             currentEntry.Repository = this;
                             memberCollection.Add(strKey, currentEntry);
                         }
-                        currentEntry.SetDataRow(drBundle);
+                        currentEntry.SetDataRow(drMember);
                         currentKeys.Remove(strKey);
                     }
                 }
@@ -908,10 +908,10 @@ namespace RepositoryController.Objects
 
             foreach (string strKey in currentKeys)
             {
-                T bundleFromDict;
-                if (memberCollection.TryGetValue(strKey, out bundleFromDict))
+                T memberFromDict;
+                if (memberCollection.TryGetValue(strKey, out memberFromDict))
                 {
-                    bundleFromDict.Invalidate();
+                    memberFromDict.Invalidate();
 
                     memberCollection.Remove(strKey);
                 }
@@ -1028,8 +1028,8 @@ namespace RepositoryController.Objects
                 BundleImpl newEntry = new BundleImpl(drBundleRow);
                 bundle = newEntry;
 
-                string strPath = BuildDictionaryKeyFromPrimaryKeys(BundleImpl.PrimaryKeys, drBundleRow);
-                m_dicBundles.Add(strPath, newEntry);
+                string strKey = BuildDictionaryKeyFromPrimaryKeys(BundleImpl.PrimaryKeys, drBundleRow);
+                m_dicBundles.Add(strKey, newEntry);
 
                 // Add the generic OS entries
                 if (strOSType.Equals(PDKBundles.WindowsBundle))
@@ -1101,8 +1101,8 @@ namespace RepositoryController.Objects
             dtOSes.Rows.Add(osDataRow);
             OperatingSystemData osData = new OperatingSystemData(osDataRow);
 
-            string strPath = BuildDictionaryKeyFromPrimaryKeys(OperatingSystemData.PrimaryKeys, osDataRow);
-            m_dicOperatingSystems.Add(strPath, osData);
+            string strKey = BuildDictionaryKeyFromPrimaryKeys(OperatingSystemData.PrimaryKeys, osDataRow);
+            m_dicOperatingSystems.Add(strKey, osData);
             newBundle.AssociateOperatingSystem(osData);
             osData.Repository = this;
         }
@@ -1408,15 +1408,15 @@ namespace RepositoryController.Objects
             private void CreateUniqueAssociation(string strTargetTableName, DataRow drEntryDataRow)
             {
                 DataSet dsBundleData = Repository.m_dsData;
-                DataTable dtOSes = dsBundleData.Tables[strTargetTableName];
+                DataTable dtTarget = dsBundleData.Tables[strTargetTableName];
                 {
-                    DataRow newReleaseOsRow = dtOSes.NewRow();
-                    for (int i = 0, n = dtOSes.Columns.Count; i < n; i++)
+                    DataRow drNewRow = dtTarget.NewRow();
+                    for (int i = 0, n = dtTarget.Columns.Count; i < n; i++)
                     {
-                        newReleaseOsRow[i] = drEntryDataRow[i];
+                        drNewRow[i] = drEntryDataRow[i];
                     }
-                    newReleaseOsRow["ReleaseID"] = ID;
-                    dtOSes.Rows.Add(newReleaseOsRow);
+                    drNewRow["ReleaseID"] = ID;
+                    dtTarget.Rows.Add(drNewRow);
                 }
             }
 
