@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using Interfaces.Applications;
 using Interfaces.Applications.Objects;
 using RepositoryController.Objects;
@@ -43,10 +42,6 @@ namespace RepositoryController.Commands
         /// <returns></returns>
         public IStatus Execute()
         {
-
-            var stopWatch = new Stopwatch();
-            stopWatch.Start();
-
             // now go through the list of bundles and get the ones we need
             List<IBundle> lstBuns = SearchBundles( m_search, m_lstBundles );
             m_lstSearchResults.AddRange( lstBuns );
@@ -60,11 +55,6 @@ namespace RepositoryController.Commands
                 }
 
             }
-
-            stopWatch.Stop();
-
-            stopWatch.Reset();
-            stopWatch.Start();
 
             {
                 // at this point we have a list of bundles that didn't pass the Metadata level search
@@ -80,9 +70,6 @@ namespace RepositoryController.Commands
                     }
 
                 }
-
-                stopWatch.Stop();
-                stopWatch.Reset();
 
                 return new CommandStatus( eStatus.Success );
             }
