@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Interfaces.Applications.Objects;
 using Xunit;
@@ -125,6 +126,11 @@ namespace RepositoryController.Tests
             IRepository saved = TestData.SaveAndLoad(target);
             Assert.Equal(2, saved.Bundles.Count);
             Assert.Equal(3, saved.Components.Count);
+
+            string strCatalog = Path.Combine(TestData.CopyOfData(), "catalog.xml");
+            File.WriteAllText(strCatalog, File.ReadAllText(strCatalog).Replace("NIC_FW_WIN_3.0.1.exe", "NIC_FW_WIN_3.0.1'.exe"));
+            Assert.Equal(eStatus.Success, TestData.Controller.AddBundlesToRepository(new List<IBundle> { TestData.Bundle(TestData.Load(strCatalog), "B-WIN-2") }, target).Status);
+            Assert.Contains("NIC_FW_WIN_3.0.1'.exe", TestData.FileNames(TestData.Bundle(target, "B-WIN-2").Components));
         }
 
         [Fact]

@@ -255,7 +255,7 @@ namespace RepositoryController.Objects
             for (int i = dtNewFileInfo.Rows.Count - 1; i >= 0; i--)
             {
                 DataRow currentNewFileInfoRow = dtNewFileInfo.Rows[i];
-                DataRow[] existingRowSubset = dtExistingFileInfo.Select("FileName='" + currentNewFileInfoRow["FileName"] + "'");
+                DataRow[] existingRowSubset = dtExistingFileInfo.Select("FileName='" + currentNewFileInfoRow["FileName"].ToString().Replace("'", "''") + "'");
                 if (existingRowSubset.Length > 0)
                 {
                     dtNewFileInfo.Rows.Remove(currentNewFileInfoRow);
