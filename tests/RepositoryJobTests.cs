@@ -130,6 +130,44 @@ namespace RepositoryController.Tests
             downloadManager.Ignore(failed);
             Assert.DoesNotContain(repository.Components, component => component.FileName == "VIDEO_DRV_WIN_2.0.exe");
             Assert.Equal(4, TestData.Load(strTarget).Components.Count);
+
+            repository = TestData.Load(Path.Combine(RemoveTheDrivers(), "catalog.xml"));
+            TestData.Controller.SaveRepository(Path.Combine(TestData.NewFolder(), "catalog.xml"), ref repository, ref downloadManager);
+            AssertRetryOfOneOfTwoFailuresLeavesTheError(downloadManager);
+        }
+
+        /// <summary>
+        /// A copy of the data folder without the files of the two Windows drivers.
+        /// </summary>
+        private static string RemoveTheDrivers()
+        {
+            string strFolder = TestData.CopyOfData();
+            foreach (string strFile in Directory.GetFiles(Path.Combine(strFolder, "drivers")))
+            {
+                File.Delete(strFile);
+            }
+            return strFolder;
+        }
+
+        /// <summary>
+        /// Waits for the two drivers' failed downloads, puts the first one's file back and retries it.
+        /// </summary>
+        private static void AssertRetryOfOneOfTwoFailuresLeavesTheError(IDownloadManager downloadManager)
+        {
+            TestData.WaitFor(downloadManager);
+            lock (downloadManager)
+            {
+                Assert.Equal(2, downloadManager.Errors.Count);
+            }
+            IFileAsset retried = downloadManager.Errors.Keys.First();
+            File.WriteAllText(retried.FullPath, "restored");
+            downloadManager.Retry(retried);
+            TestData.WaitFor(downloadManager);
+            lock (downloadManager)
+            {
+                Assert.True(downloadManager.CheckError);
+                Assert.Single(downloadManager.Errors);
+            }
         }
 
         [Fact]
@@ -227,6 +265,11 @@ namespace RepositoryController.Tests
             Assert.Equal(eStatus.Success, TestData.Controller.SaveComponentsToDisc(strOutput, lstComponents, ref downloadManager).Status);
             TestData.WaitFor(downloadManager);
             Assert.Equal(TestData.FileNames(lstComponents), Directory.GetFiles(strOutput).Select(Path.GetFileName).OrderBy(strName => strName));
+
+            repository = TestData.Load(Path.Combine(RemoveTheDrivers(), "catalog.xml"));
+            lstComponents = repository.Components.Where(component => component.FileName.StartsWith("NIC_DRV")).ToList();
+            TestData.Controller.SaveComponentsToDisc(TestData.NewFolder(), lstComponents, ref downloadManager);
+            AssertRetryOfOneOfTwoFailuresLeavesTheError(downloadManager);
         }
 
         [Fact]

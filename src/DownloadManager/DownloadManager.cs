@@ -158,14 +158,14 @@ namespace DownloadManager
             lock (this)
             {
                 m_iCurrentDownloads++;
-                m_bError = token.Result != Result.OK;
-                m_strErrorMsg = token.Message;
                 IStatus status = new CommandStatus(eStatus.OK, token.Message);
-                if (m_bError)
+                if (token.Result != Result.OK)
                 {
                     m_dicErrors[m_dicTokens[token]] = token.Message;
+                    m_strErrorMsg = token.Message;
                     status = new CommandStatus(eStatus.Error, token.Message);
                 }
+                m_bError = m_dicErrors.Count > 0;
 
                 if (DownloadCompleted != null)
                 {

@@ -266,7 +266,7 @@ namespace RepositoryController.Commands
 						m_dicErrors.Add(component, token.Message);
 					}
 				}
-				else
+				else if (m_dicErrors.Count == 0)
 				{
 					m_bError = false;
 					m_strErrorMsg = "";
