@@ -90,6 +90,14 @@ namespace RepositoryController.Tests
         }
 
         [Fact]
+        public void SearchRepositoryForBundles_ReportsAFailedSearch()
+        {
+            List<IBundle> lstResults = null;
+            IStatus status = TestData.Controller.SearchRepositoryForBundles(TestData.Search(eSearchCriteria.Device, null), m_repository, ref lstResults);
+            Assert.Equal(eStatus.Error, status.Status);
+        }
+
+        [Fact]
         public void GetRelatedObjects_ListEachOnce()
         {
             List<IComponent> lstComponents = new List<IComponent>(m_repository.Components);

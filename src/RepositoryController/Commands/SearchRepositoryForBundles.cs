@@ -34,11 +34,11 @@ namespace RepositoryController.Commands
       {
          List<IBundle> lstBundles = null;
 
-         SearchBundlesInRepository(m_search, m_repository, ref lstBundles);
+         IStatus status = SearchBundlesInRepository(m_search, m_repository, ref lstBundles);
 
          m_lstResults.AddRange(lstBundles);
 
-         return new CommandStatus(eStatus.Success);         
+         return status;
       }
 
       private static IStatus SearchBundlesInRepository(ISearch search, Repository repository, ref List<IBundle> lstResults)
