@@ -37,19 +37,19 @@ namespace RepositoryController.Commands
 
         public IStatus Execute()
         {
-            IStatus result;
+            bool bAllSucceeded;
 
             StringWriter stringWriter = new StringWriter();
             HtmlTextWriter writer = new HtmlTextWriter(stringWriter);
             try
             {
                 DocumentHeader(writer);
-                result = PrintDevices(writer, m_Repository);
-                result = PrintSystems(writer, m_Repository);
-                result = PrintOS(writer, m_Repository);
-                result = PrintBundle(writer, m_Repository);
+                bAllSucceeded = PrintDevices(writer, m_Repository).Status == eStatus.Success;
+                bAllSucceeded &= PrintSystems(writer, m_Repository).Status == eStatus.Success;
+                bAllSucceeded &= PrintOS(writer, m_Repository).Status == eStatus.Success;
+                bAllSucceeded &= PrintBundle(writer, m_Repository).Status == eStatus.Success;
                 SaveDocument(m_strOutFile, stringWriter);
-                if (result.Status == eStatus.Success)
+                if (bAllSucceeded)
                 {
                     return new CommandStatus(eStatus.Success);
                 }

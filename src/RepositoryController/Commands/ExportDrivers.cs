@@ -90,6 +90,7 @@ namespace RepositoryController.Commands
         
         public IStatus Execute()
         {
+            IStatus result = new CommandStatus(eStatus.Success);
             foreach (IBundle bundle in m_lstBundles)
             {
                 if (bundle.OSType == PDKBundles.WindowsBundle)
@@ -135,10 +136,14 @@ namespace RepositoryController.Commands
                             writer.Close();
                         }
                     }
+                    else if (status.Status != eStatus.Success)
+                    {
+                        result = status;
+                    }
                 }
             }
             TemporaryDirectory.ClearTempDirectories();
-            return new CommandStatus(eStatus.Success);
+            return result;
         }
 
         /// <summary>
