@@ -49,20 +49,26 @@ namespace RepositoryController.Commands
             if (lstComponentsToProcess.Count > 0)
             {
                 StreamWriter scriptWriter = new StreamWriter(ScriptPath);
-                ScriptGenerationSetup(ref scriptWriter);
-                scriptWriter.WriteLine(BaseScriptText());
-
-                foreach (Interfaces.Applications.Objects.IComponent component in lstComponentsToProcess)
+                try
                 {
-                    status = WriteApplicationScript(component, scriptWriter);
+                    ScriptGenerationSetup(ref scriptWriter);
+                    scriptWriter.WriteLine(BaseScriptText());
 
-                    if (status.Status != eStatus.SUCCESS)
+                    foreach (Interfaces.Applications.Objects.IComponent component in lstComponentsToProcess)
                     {
-                        break;
+                        status = WriteApplicationScript(component, scriptWriter);
+
+                        if (status.Status != eStatus.SUCCESS)
+                        {
+                            break;
+                        }
                     }
+                    ScriptGenerationTearDown(ref scriptWriter);
                 }
-                ScriptGenerationTearDown(ref scriptWriter);
-                scriptWriter.Close();
+                finally
+                {
+                    scriptWriter.Close();
+                }
             }
             else
             {
