@@ -15,6 +15,7 @@ namespace RepositoryController.Objects
 
         public SearchObject(SearchObject copy)
         {
+            m_strName = copy.Name;
             foreach (KeyValuePair<eSearchCriteria, string> keyValuePair in copy.Criteria)
             {
                 m_searchDictionary.Add(keyValuePair.Key, keyValuePair.Value);
